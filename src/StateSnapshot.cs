@@ -1,0 +1,44 @@
+internal unsafe partial struct StateSnapshot
+{
+    /// <summary>
+    /// Copies the listed members of source into this record one by one; source is taken by ref and
+    /// only read here.
+    /// </summary>
+    public void CopyFrom(ref StateSnapshot source)
+    {
+        Header = source.Header;
+        this.Value1 = source.Value1;
+        this.Value2 = source.Value2;
+        this.Value3 = source.Value3;
+        // Assigning through the ref local writes into this record's own Block field.
+        ref StateBlock block = ref this.Block;
+        block = source.Block;
+        this.Value4 = source.Value4;
+        this.Value5 = source.Value5;
+        ref StateExtension extension = ref this.Extension;
+        extension = source.Extension;
+        this.Value6 = source.Value6;
+        this.Value7 = source.Value7;
+        this.Value8 = source.Value8;
+        this.Value9 = source.Value9;
+        this.Value10 = source.Value10;
+        this.Value11 = source.Value11;
+        this.Value12 = source.Value12;
+        this.Value13 = source.Value13;
+        this.Value14 = source.Value14;
+        Value15 = source.Value15;
+        Value16 = source.Value16;
+        this.Value17 = source.Value17;
+        Value18 = source.Value18;
+        Value19 = source.Value19;
+        Value20 = source.Value20;
+        Value21 = source.Value21;
+        Value22 = source.Value22;
+        Value23 = source.Value23;
+        Value24 = source.Value24;
+    }
+
+    public void Reset()
+    {
+    }
+}
