@@ -1,4 +1,31 @@
 internal partial struct LayoutState {
+    internal int ada;
+    internal int ᜁ;
+    internal int ᜂ;
+    internal int ᜃ;
+    internal Bounds ᜆ;
+    internal int ᜄ;
+    internal int ᜅ;
+    internal Palette ᜇ;
+    internal int ᜉ;
+    internal int ᜊ;
+    internal int ᜋ;
+    internal int ᜌ;
+    internal int ᜍ;
+    internal int ᜎ;
+    internal int ᜏ;
+    internal int ᜐ;
+    internal int ᜑ;
+    internal int adb;
+    internal int adc;
+    internal int ᜈ;
+    internal int ade;
+    internal int adf;
+    internal int adg;
+    internal int adh;
+    internal int adi;
+    internal int adj;
+
     /// <summary>
     /// Overwrites each field with other's value; passing by ref avoids copying the whole struct for
     /// the call.
@@ -39,3 +66,6 @@ internal partial struct LayoutState {
     /// </summary>
     public void Reset() {}
 }
+
+internal struct Bounds { }
+internal struct Palette { }

@@ -821,6 +821,12 @@ internal partial class Module1
                 return position;
             }
         }
+        if ((mask & 32768) != 0) {
+            position = position + 1u;
+            if (type == 1) {
+                return position;
+            }
+        }
 
         return position;
     }

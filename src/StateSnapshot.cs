@@ -1,5 +1,33 @@
 internal unsafe partial struct StateSnapshot
 {
+    internal int Header;
+    internal int Value1;
+    internal int Value2;
+    internal int Value3;
+    internal StateBlock Block;
+    internal int Value4;
+    internal int Value5;
+    internal StateExtension Extension;
+    internal int Value6;
+    internal int Value7;
+    internal int Value8;
+    internal int Value9;
+    internal int Value10;
+    internal int Value11;
+    internal int Value12;
+    internal int Value13;
+    internal int Value14;
+    internal int Value15;
+    internal int Value16;
+    internal int Value17;
+    internal int Value18;
+    internal int Value19;
+    internal int Value20;
+    internal int Value21;
+    internal int Value22;
+    internal int Value23;
+    internal int Value24;
+
     /// <summary>
     /// Copies the listed members of source into this record one by one; source is taken by ref and
     /// only read here.
@@ -42,3 +70,6 @@ internal unsafe partial struct StateSnapshot
     {
     }
 }
+
+internal struct StateBlock { }
+internal struct StateExtension { }

@@ -1,0 +1,80 @@
+internal partial class Module1
+{
+    // The pending key, packed; 0 means none.
+    internal static uint ra;
+
+    // The module the program's own resources come from; null means the program itself.
+    internal unsafe static ᜁ* rp;
+
+    // The helper window, and the window procedure it had before the program replaced it.
+    internal unsafe static ᜇ* po;
+    internal static long ᦋ;
+
+    // A shared buffer and its length.
+    internal unsafe static void* ym;
+    internal static int rx;
+
+    // The active clipboard format.
+    internal static ushort rq;
+
+    // The shared resource, and the three things that use it.
+    internal unsafe static void* yq;
+    internal unsafe static void* ᤅ;
+    internal unsafe static void* ᤆ;
+    internal unsafe static void* ᢝ;
+
+    internal static int ᜀ(int first, int second) {
+        int result = first < second ? first : second;
+        return result;
+    }
+
+    /// <summary>
+    /// Reads a stored time: text holds seconds since 1970 as decimal digits, XORed with key. A text
+    /// without digits reads 0.
+    /// </summary>
+    internal unsafe static uint ᜀ(sbyte* text, uint key) {
+        uint value = 0u;
+        uint result = 0u;
+        sbyte* digit = text;
+
+        while (*digit >= '0' && *digit <= '9') {
+            value = value * 10u + (uint)(*digit - '0');
+            digit++;
+        }
+        if (digit != text) {
+            result = value ^ key;
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Appends item id to menu with state as its flags (0 enabled, 1 greyed) and items[id] as its
+    /// text.
+    /// </summary>
+    internal unsafe static void ᜀ(ᜇ* window, ᝬ* document, ᜊ* menu, int id, ᝁ** items, uint state) {
+        ᜀ(menu, state, (ulong)id, (long)items[id]);
+    }
+}
+
+// The program's managed classes, kept alive through AttachHandle.
+internal class an { }
+internal class ᜧ { }
+internal class ka { }
+internal class ab { }
+internal class ak { }
+internal class hs { }
+
+// The program's own types that the code only points at.
+internal struct ff { }
+internal struct fz { }
+internal struct kc { }
+internal struct bp { }
+internal struct gl { }
+internal struct hw { }
+internal struct ᠫ { }
+internal struct ᠼ { }
+internal struct ᡈ { }
+internal struct ᠧ { }
+internal struct ᠺ { }
+internal struct ᝁ { }
+internal struct ju { }
