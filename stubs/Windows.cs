@@ -12,7 +12,7 @@ internal unsafe struct ᜇ
 {
     // Index 0 of the window's values.
     internal long Data;
-    // Index -4 (GWLP_WNDPROC): a delegate*&lt;ᜇ*, uint, ulong, long, long&gt;, 0 for none.
+    // Index -4 (GWLP_WNDPROC): a delegate*<ᜇ*, uint, ulong, long, long>, 0 for none.
     internal long Procedure;
     // The window's input context; null when it has none.
     internal ᡕ* Context;
