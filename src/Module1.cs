@@ -116,8 +116,9 @@ internal partial class Module1
         int scaled;
         short result = 1;
 
-        // Outside the open range 100-800 the result is always 1. Scaled values above 20 become 5.
-        if (resolution > 100 && resolution < 800) {
+        // Outside the open range 100-800, or for a value of 0, the result is always 1. Scaled values
+        // above 20 become 5.
+        if (resolution > 100 && resolution < 800 && value != 0) {
             scaled = value * resolution;
             scaled = scaled / ᜀ(144000, scaled);
             if (scaled > 20) {

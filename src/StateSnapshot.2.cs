@@ -1,7 +1,38 @@
 using System;
 
+// A struct of its own that shares StateSnapshot's name, so its CopyFrom and Reset don't clash
+// with those in StateSnapshot.cs.
+namespace Enterprise;
+
 internal partial struct StateSnapshot
 {
+    internal int FirstValue;
+    internal int LeftOffset;
+    internal int TopOffset;
+    internal int RightOffset;
+    internal int Primary;
+    internal int BottomOffset;
+    internal int Flags;
+    internal int Secondary;
+    internal int Ordinal;
+    internal int Index;
+    internal int Count;
+    internal int Limit;
+    internal int Scale;
+    internal int Weight;
+    internal int Bias;
+    internal int Origin;
+    internal int Extent;
+    internal int SecondValue;
+    internal int ThirdValue;
+    internal int Mode;
+    internal int FourthValue;
+    internal int FifthValue;
+    internal int SixthValue;
+    internal int SeventhValue;
+    internal int EighthValue;
+    internal int NinthValue;
+
     /// <summary>
     /// Copies field by field, so a field added to the struct stays uncopied unless it is listed
     /// here too.

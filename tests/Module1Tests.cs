@@ -91,6 +91,7 @@ public unsafe class Module1Tests
         Assert.Equal(1, Module1.ScaleValue(600, 100));
         Assert.Equal(1, Module1.ScaleValue(600, 800));
         Assert.Equal(1, Module1.ScaleValue(10, 720));
+        Assert.Equal(1, Module1.ScaleValue(0, 720));
         Assert.Equal(3, Module1.ScaleValue(600, 720));
         Assert.Equal(20, Module1.ScaleValue(4000, 720));
         Assert.Equal(5, Module1.ScaleValue(5000, 720));
@@ -427,5 +428,10 @@ public unsafe class Module1Tests
         StateSnapshot target = default;
         target.CopyFrom(ref source);
         Assert.Equal(source, target);
+
+        Enterprise.StateSnapshot named = Filled<Enterprise.StateSnapshot>();
+        Enterprise.StateSnapshot copy = default;
+        copy.CopyFrom(ref named);
+        Assert.Equal(named, copy);
     }
 }
