@@ -4,10 +4,10 @@ internal partial class Module1
     internal static uint ra;
 
     // The module the program's own resources come from; null means the program itself.
-    internal unsafe static ᜁ* rp;
+    internal unsafe static HINSTANCE__* rp;
 
     // The helper window, and the window procedure it had before the program replaced it.
-    internal unsafe static ᜇ* po;
+    internal unsafe static HWND__* po;
     internal static long ᦋ;
 
     // A shared buffer and its length.
@@ -22,11 +22,6 @@ internal partial class Module1
     internal unsafe static void* ᤅ;
     internal unsafe static void* ᤆ;
     internal unsafe static void* ᢝ;
-
-    internal static int ᜀ(int first, int second) {
-        int result = first < second ? first : second;
-        return result;
-    }
 
     /// <summary>
     /// Reads a stored time: text holds seconds since 1970 as decimal digits, XORed with key. A text
@@ -51,8 +46,8 @@ internal partial class Module1
     /// Appends item id to menu with state as its flags (0 enabled, 1 greyed) and items[id] as its
     /// text.
     /// </summary>
-    internal unsafe static void ᜀ(ᜇ* window, ᝬ* document, ᜊ* menu, int id, ᝁ** items, uint state) {
-        ᜀ(menu, state, (ulong)id, (long)items[id]);
+    internal unsafe static void ᜀ(HWND__* window, ᝬ* document, HMENU__* menu, int id, ᝁ** items, uint state) {
+        AppendMenuW(menu, state, (ulong)id, (long)items[id]);
     }
 }
 

@@ -4,15 +4,15 @@ using System.Runtime.InteropServices.ComTypes;
 
 internal partial class Module1
 {
-    internal unsafe static void SetPendingKeyAndNotify(ᜇ* window, ushort keyCode, uint count) {
+    internal unsafe static void SetPendingKeyAndNotify(HWND__* window, ushort keyCode, uint count) {
         // A key is stored only when none is pending. Codes below 64 are ignored. Any code of 64 or
         // more has a set bit in bits 6-11 or 12-15, so the packed value is never 0, and ra == 0
         // reliably means "nothing pending".
         if (keyCode >= 64 && ra == 0u) {
-            ᝬ* document = (ᝬ*)ayr(akj(window, 0));
+            ᝬ* document = (ᝬ*)GlobalLock(GetWindowLongPtrW(window, 0));
             ra = PackKeyCode(keyCode, count);
             ᜀ(document, 1798, 0, 1u);
-            ayq(akj(window, 0));
+            GlobalUnlock(GetWindowLongPtrW(window, 0));
         }
     }
 
@@ -39,8 +39,8 @@ internal partial class Module1
         return packed;
     }
 
-    internal unsafe static ᜁ* LoadModule(char* path) {
-        ᜁ* module = awn(path);
+    internal unsafe static HINSTANCE__* LoadModule(char* path) {
+        HINSTANCE__* module = LoadLibraryW(path);
         return module;
     }
 
@@ -56,13 +56,13 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static int ResolveValue(object owner, ᜇ* window) {
+    internal unsafe static int ResolveValue(object owner, HWND__* window) {
         int result;
         if (owner != null) {
             result = ᜀ(owner);
         }
         else {
-            result = ale(window);
+            result = GetWindowValue(window);
         }
         return result;
     }
@@ -120,7 +120,7 @@ internal partial class Module1
         // above 20 become 5.
         if (resolution > 100 && resolution < 800 && value != 0) {
             scaled = value * resolution;
-            scaled = scaled / ᜀ(144000, scaled);
+            scaled = scaled / Math.Min(144000, scaled);
             if (scaled > 20) {
                 scaled = 5;
             }
@@ -129,16 +129,16 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static long SendEditorMessage(ᜇ* window, uint message, ulong wParam, long lParam) {
+    internal unsafe static long SendEditorMessage(HWND__* window, uint message, ulong wParam, long lParam) {
         ᝬ* document;
         long result = 0L;
 
-        // ayq is called only when ayr yielded a document, which keeps the two calls paired. With
-        // no document, the result is 0.
-        document = (ᝬ*)ayr(akj(window, 0));
+        // GlobalUnlock is called only when GlobalLock yielded a document, which keeps the two calls
+        // paired. With no document, the result is 0.
+        document = (ᝬ*)GlobalLock(GetWindowLongPtrW(window, 0));
         if (document != null) {
             result = ᜀ(document, message, wParam, lParam);
-            ayq(akj(window, 0));
+            GlobalUnlock(GetWindowLongPtrW(window, 0));
         }
         return result;
     }
@@ -234,8 +234,8 @@ internal partial class Module1
     /// 0. Items 34, 25 and 33 are always added. Bits 4 and 16 each control two items. Items are
     /// appended in call order.
     /// </summary>
-    internal unsafe static ᜊ* BuildEditMenu(ᜇ* window, ᝬ* document, int features, ᝁ** items) {
-        ᜊ* menu = ain();
+    internal unsafe static HMENU__* BuildEditMenu(HWND__* window, ᝬ* document, int features, ᝁ** items) {
+        HMENU__* menu = CreatePopupMenu();
 
         int editable = apj(document);
         uint state;
@@ -264,14 +264,14 @@ internal partial class Module1
         if ((features & 16) != 0) {
             ᜀ(window, document, menu, 36, items, state);
         }
-        ᜀ(menu, 2048u, 0ul, 0L);
+        AppendMenuW(menu, 2048u, 0ul, 0L);
         ᜀ(window, document, menu, 25, items, state);
         ᜀ(window, document, menu, 33, items, state);
         return menu;
     }
 
-    internal unsafe static ᜊ* BuildSelectionMenu(ᜇ* window, ᝬ* document, ᝁ** items) {
-        ᜊ* menu = ain();
+    internal unsafe static HMENU__* BuildSelectionMenu(HWND__* window, ᝬ* document, ᝁ** items) {
+        HMENU__* menu = CreatePopupMenu();
 
         int editable = apj(document);
         uint state;
@@ -438,12 +438,12 @@ internal partial class Module1
     internal unsafe static void* DeleteInstance(ᠬ* instance, uint flags) {
         ᜀ(instance);
         if ((flags & 1u) != 0u) {
-            ays(instance);
+            delete(instance);
         }
         return instance;
     }
 
-    internal unsafe static int GetCanonicalFormatEtc(ᠫ* self, hb* formatIn, hb* formatOut) {
+    internal unsafe static int GetCanonicalFormatEtc(ᠫ* self, FORMATETC* formatIn, FORMATETC* formatOut) {
         // DATA_S_SAMEFORMATETC tells the caller to use formatIn as it is. formatOut is not
         // written.
         int result = 262448;
@@ -454,7 +454,7 @@ internal partial class Module1
     /// Advise sinks are not supported. DAdvise, DUnadvise and EnumDAdvise all return E_FAIL and
     /// write no output.
     /// </summary>
-    internal unsafe static int DAdvise(ᠫ* self, hb* format, uint advf, IAdviseSink* sink, uint* connection) {
+    internal unsafe static int DAdvise(ᠫ* self, FORMATETC* format, uint advf, IAdviseSink* sink, uint* connection) {
         int result = -2147467259;
         return result;
     }
@@ -470,20 +470,20 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool GuidsDiffer(ᜀ* first, ᜀ* second) {
-        bool differ = azb(first, second, 16ul) != 0;
+    internal unsafe static bool GuidsDiffer(Guid* first, Guid* second) {
+        bool differ = memcmp(first, second, 16ul) != 0;
         return differ;
     }
 
-    internal unsafe static uint SendPointerMessage(ᜇ* window, uint message, ᠺ* data) {
-        uint result = ajx(window, message, 0ul, data);
+    internal unsafe static uint SendPointerMessage(HWND__* window, uint message, ᠺ* data) {
+        uint result = SendMessageW(window, message, 0ul, data);
         return result;
     }
 
     internal unsafe static void* DeleteInstance(ᠻ* instance, uint flags) {
         ᜀ(instance);
         if ((flags & 1u) != 0u) {
-            ays(instance);
+            delete(instance);
         }
         return instance;
     }
@@ -518,20 +518,20 @@ internal partial class Module1
     /// a variant-shifted id. Both paths fall back to the unshifted id in rp. Ids are truncated to
     /// 16 bits.
     /// </summary>
-    internal unsafe static ᜏ* LoadDialogTemplate(int dialogId, ushort variant, ᜁ* module, uint* size) {
-        ᠽ* resource;
+    internal unsafe static DLGTEMPLATE* LoadDialogTemplate(int dialogId, ushort variant, HINSTANCE__* module, uint* size) {
+        HRSRC__* resource;
         void* data;
-        ᜏ* template = null;
+        DLGTEMPLATE* template = null;
 
         if (module != null) {
-            resource = ᜀ(module, (ulong)(ushort)dialogId, 5L);
+            resource = FindResourceW(module, (ulong)(ushort)dialogId, 5L);
             if (resource != null) {
-                data = ᜀ(module, resource);
-                template = (ᜏ*)azp(data);
+                data = LoadResource(module, resource);
+                template = (DLGTEMPLATE*)LockResource(data);
                 // size is optional. It is written only when a resource was found, so callers must
                 // not read it after a null result.
                 if (size != null) {
-                    *size = (uint)azx(module, resource);
+                    *size = (uint)SizeofResource(module, resource);
                 }
             }
         }
@@ -553,23 +553,23 @@ internal partial class Module1
                 break;
             }
 
-            resource = ᜀ(rp, (ulong)(ushort)id, 5L);
+            resource = FindResourceW(rp, (ulong)(ushort)id, 5L);
             if (resource != null) {
-                data = ᜀ(rp, resource);
-                template = (ᜏ*)azp(data);
+                data = LoadResource(rp, resource);
+                template = (DLGTEMPLATE*)LockResource(data);
                 if (size != null) {
-                    *size = (uint)azx(rp, resource);
+                    *size = (uint)SizeofResource(rp, resource);
                 }
             }
         }
 
         if (template == null) {
-            resource = ᜀ(rp, (ulong)(ushort)dialogId, 5L);
+            resource = FindResourceW(rp, (ulong)(ushort)dialogId, 5L);
             if (resource != null) {
-                data = ᜀ(rp, resource);
-                template = (ᜏ*)azp(data);
+                data = LoadResource(rp, resource);
+                template = (DLGTEMPLATE*)LockResource(data);
                 if (size != null) {
-                    *size = (uint)azx(rp, resource);
+                    *size = (uint)SizeofResource(rp, resource);
                 }
             }
         }
@@ -579,9 +579,9 @@ internal partial class Module1
     internal unsafe static void CloseHelperWindow()
     {
         // ᦋ and po are read before they are cleared, so these steps must stay in this order.
-        ᜀ(po, -4, ᦋ);
+        SetWindowLongPtrW(po, -4, ᦋ);
         ᦋ = 0L;
-        akl(po, 16u, 0ul, 0L);
+        SendMessageW(po, 16u, 0ul, 0L);
         po = null;
     }
 
@@ -631,7 +631,7 @@ internal partial class Module1
     /// <summary>
     /// Returns S_OK without writing response.
     /// </summary>
-    internal unsafe static int OnShareViolation(ᡈ* self, IFileDialog* dialog, IShellItem* item, ᡆ* response) {
+    internal unsafe static int OnShareViolation(ᡈ* self, IFileDialog* dialog, IShellItem* item, FDE_SHAREVIOLATION_RESPONSE* response) {
         int result = 0;
         return result;
     }
@@ -639,7 +639,7 @@ internal partial class Module1
     /// <summary>
     /// Returns S_OK without writing response.
     /// </summary>
-    internal unsafe static int OnOverwrite(ᡈ* self, IFileDialog* dialog, IShellItem* item, ᡅ* response) {
+    internal unsafe static int OnOverwrite(ᡈ* self, IFileDialog* dialog, IShellItem* item, FDE_OVERWRITE_RESPONSE* response) {
         int result = 0;
         return result;
     }
@@ -929,7 +929,7 @@ internal partial class Module1
     {
         // ym and rx are cleared together, so a second call does nothing.
         if (ym != null) {
-            ᜂ(ym);
+            free(ym);
             ym = null;
             rx = 0;
         }
@@ -937,7 +937,8 @@ internal partial class Module1
 
     /// <summary>
     /// Kinds below 3 are stored as they are; a negative kind wraps when cast to ushort. Kind 3
-    /// registers the name through awp. A failed registration leaves rq unchanged and returns 0.
+    /// registers the name through RegisterClipboardFormatW. A failed registration leaves rq unchanged
+    /// and returns 0.
     /// </summary>
     internal unsafe static int SetActiveFormat(int kind, char* name) {
         int result = 0;
@@ -948,12 +949,12 @@ internal partial class Module1
             result = 1;
         }
         else if (kind == 3 && name != null) {
-            format = awp(name);
+            format = RegisterClipboardFormatW(name);
             if (format != 0) {
-                // Only values of 3 or more came from awp, so only those are handed to awe before
-                // being replaced.
+                // Only values of 3 or more came from RegisterClipboardFormatW, so only those are
+                // handed to GlobalDeleteAtom before being replaced.
                 if (rq >= 3) {
-                    awe(rq);
+                    GlobalDeleteAtom(rq);
                 }
                 rq = format;
                 result = 1;
@@ -966,34 +967,34 @@ internal partial class Module1
     {
         // The shared resource is freed only once none of ᤅ, ᤆ and ᢝ remain.
         if (yq != null && ᤅ == null && ᤆ == null && ᢝ == null) {
-            ᜀ(yq);
+            FreeSharedResource(yq);
             yq = null;
         }
     }
 
-    internal unsafe static ushort GetUpperStatus(ᜇ* window, ᝬ* document) {
-        ᡕ* context;
+    internal unsafe static ushort GetUpperStatus(HWND__* window, ᝬ* document) {
+        HIMC__* context;
         ushort result = 0;
 
-        context = ajo(window);
-        // The context is handed back through ᜀ(window, context) whether or not the check passes.
+        context = ImmGetContext(window);
+        // The context is handed back through ImmReleaseContext whether or not the check passes.
         if (context != null) {
-            if (ᜀ(context) != 0) {
+            if (ImmGetOpenStatus(context) != 0) {
                 result = (ushort)((ᜀ(window, document, 0u, 0, 1u) >> 16) & 65535);
             }
-            ᜀ(window, context);
+            ImmReleaseContext(window, context);
         }
         return result;
     }
 
-    internal unsafe static int SetDisplayMode(ᜇ* window, int enable) {
-        ᡕ* context;
+    internal unsafe static int SetDisplayMode(HWND__* window, int enable) {
+        HIMC__* context;
         uint mode;
         int result = 0;
 
-        context = ajo(window);
+        context = ImmGetContext(window);
         if (context != null) {
-            if (ᜀ(context) != 0) {
+            if (ImmGetOpenStatus(context) != 0) {
                 // A nonzero enable selects mode 1, and 0 selects mode 4.
                 if (enable != 0) {
                     mode = 1u;
@@ -1001,13 +1002,13 @@ internal partial class Module1
                 else {
                     mode = 4u;
                 }
-                result = ᜀ(context, 21u, mode, 0u);
+                result = ImmNotifyIME(context, 21u, mode, 0u);
             }
-            ᜀ(window, context);
+            ImmReleaseContext(window, context);
         }
         return result;
     }
 
-    internal unsafe static void HandleUpdate(ᜇ* window, ᜑ* entry, ᝬ* document) {
+    internal unsafe static void HandleUpdate(HWND__* window, ᜑ* entry, ᝬ* document) {
     }
 }

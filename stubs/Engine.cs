@@ -79,7 +79,7 @@ internal partial class Module1
     }
 
     // An editor query.
-    internal unsafe static int ᜀ(ᜇ* window, ᝬ* document, uint query, int argument, uint flags) {
+    internal unsafe static int ᜀ(HWND__* window, ᝬ* document, uint query, int argument, uint flags) {
         int result = (int)document->Value;
         return result;
     }

@@ -6,24 +6,24 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 /// <summary>
-/// HWND: a window, with the values that the functions below keep for it.
+/// A window, with the values that the functions below keep for it.
 /// </summary>
-internal unsafe struct ᜇ
+internal unsafe struct HWND__
 {
     // Index 0 of the window's values.
     internal long Data;
-    // Index -4 (GWLP_WNDPROC): a delegate*<ᜇ*, uint, ulong, long, long>, 0 for none.
+    // Index -4 (GWLP_WNDPROC): a delegate*<HWND__*, uint, ulong, long, long>, 0 for none.
     internal long Procedure;
     // The window's input context; null when it has none.
-    internal ᡕ* Context;
-    // What ale reads.
+    internal HIMC__* Context;
+    // What GetWindowValue reads.
     internal int Value;
 }
 
 /// <summary>
-/// HIMC: an input context, what it was last told and how often it was released.
+/// An input context, what it was last told and how often it was released.
 /// </summary>
-internal struct ᡕ
+internal struct HIMC__
 {
     internal int Open;
     internal uint Action;
@@ -32,30 +32,20 @@ internal struct ᡕ
 }
 
 /// <summary>
-/// HRSRC: a resource's data and size.
+/// A resource's data and size.
 /// </summary>
-internal unsafe struct ᠽ
+internal unsafe struct HRSRC__
 {
     internal void* Data;
     internal uint Size;
 }
 
-/// <summary>
-/// GUID.
-/// </summary>
-internal unsafe struct ᜀ
-{
-    internal fixed byte Bytes[16];
-}
-
-// HMODULE, HMENU (the number of a list in Module1.Menus), DLGTEMPLATE, FORMATETC, the file
-// dialog's two responses and its interfaces.
-internal struct ᜁ { }
-internal struct ᜊ { }
-internal struct ᜏ { }
-internal struct hb { }
-internal struct ᡆ { }
-internal struct ᡅ { }
+internal struct HINSTANCE__ { }
+// A menu is the number of a list in Module1.Menus.
+internal struct HMENU__ { }
+internal struct DLGTEMPLATE { }
+internal struct FDE_SHAREVIOLATION_RESPONSE { }
+internal struct FDE_OVERWRITE_RESPONSE { }
 internal struct IFileDialog { }
 internal struct IShellItem { }
 internal struct IFileDialogEvents { }
@@ -63,7 +53,7 @@ internal struct IFileDialogCustomize { }
 
 internal partial class Module1
 {
-    // The menus that ain made, each with what AppendMenuW appended to it.
+    // The menus that CreatePopupMenu made, each with what AppendMenuW appended to it.
     internal static readonly List<List<(uint Flags, ulong Id, long Item)>> Menus = new();
 
     // The resources that FindResourceW finds, by module (null: the program itself), id and type.
@@ -73,11 +63,10 @@ internal partial class Module1
     internal static readonly Dictionary<string, ushort> Formats = new();
     internal static ushort NextFormat = 0xC000;
 
-    // The last block that free, operator delete or the shared resource's release gave back.
+    // The last block that free, delete or FreeSharedResource gave back.
     internal unsafe static void* Released;
 
-    // GetWindowLongPtrW
-    internal unsafe static long akj(ᜇ* window, int index) {
+    internal unsafe static long GetWindowLongPtrW(HWND__* window, int index) {
         long result;
         if (index == -4) {
             result = window->Procedure;
@@ -88,9 +77,8 @@ internal partial class Module1
         return result;
     }
 
-    // SetWindowLongPtrW
-    internal unsafe static long ᜀ(ᜇ* window, int index, long value) {
-        long old = akj(window, index);
+    internal unsafe static long SetWindowLongPtrW(HWND__* window, int index, long value) {
+        long old = GetWindowLongPtrW(window, index);
         if (index == -4) {
             window->Procedure = value;
         }
@@ -100,96 +88,84 @@ internal partial class Module1
         return old;
     }
 
-    // GlobalLock: the handle is the memory's address.
-    internal unsafe static void* ayr(long handle) {
+    // The handle is the memory's address.
+    internal unsafe static void* GlobalLock(long handle) {
         void* memory = (void*)handle;
         return memory;
     }
 
-    // GlobalUnlock
-    internal static void ayq(long handle) {
+    internal static void GlobalUnlock(long handle) {
     }
 
-    // LoadLibraryW
-    internal unsafe static ᜁ* awn(char* path) {
+    internal unsafe static HINSTANCE__* LoadLibraryW(char* path) {
         IntPtr handle;
         NativeLibrary.TryLoad(new string(path), out handle);
-        ᜁ* module = (ᜁ*)handle;
+        HINSTANCE__* module = (HINSTANCE__*)handle;
         return module;
     }
 
-    // CreatePopupMenu
-    internal unsafe static ᜊ* ain() {
+    internal unsafe static HMENU__* CreatePopupMenu() {
         Menus.Add(new List<(uint, ulong, long)>());
-        ᜊ* menu = (ᜊ*)Menus.Count;
+        HMENU__* menu = (HMENU__*)Menus.Count;
         return menu;
     }
 
-    // AppendMenuW
-    internal unsafe static void ᜀ(ᜊ* menu, uint flags, ulong id, long item) {
+    internal unsafe static void AppendMenuW(HMENU__* menu, uint flags, ulong id, long item) {
         Menus[(int)menu - 1].Add((flags, id, item));
     }
 
-    // SendMessageW: the window's procedure answers; a window without one answers 0.
-    internal unsafe static long akl(ᜇ* window, uint message, ulong wParam, long lParam) {
+    // The window's procedure answers; a window without one answers 0.
+    internal unsafe static long SendMessageW(HWND__* window, uint message, ulong wParam, long lParam) {
         long result = 0L;
-        long procedure = akj(window, -4);
+        long procedure = GetWindowLongPtrW(window, -4);
         if (procedure != 0L) {
-            result = ((delegate*<ᜇ*, uint, ulong, long, long>)procedure)(window, message, wParam, lParam);
+            result = ((delegate*<HWND__*, uint, ulong, long, long>)procedure)(window, message, wParam, lParam);
         }
         return result;
     }
 
     // SendMessageW with a pointer as lParam.
-    internal unsafe static uint ajx(ᜇ* window, uint message, ulong wParam, ᠺ* data) {
-        uint result = (uint)akl(window, message, wParam, (long)data);
+    internal unsafe static uint SendMessageW(HWND__* window, uint message, ulong wParam, ᠺ* data) {
+        uint result = (uint)SendMessageW(window, message, wParam, (long)data);
         return result;
     }
 
-    // FindResourceW
-    internal unsafe static ᠽ* ᜀ(ᜁ* module, ulong id, long type) {
+    internal unsafe static HRSRC__* FindResourceW(HINSTANCE__* module, ulong id, long type) {
         IntPtr resource;
         Resources.TryGetValue(((IntPtr)module, id, type), out resource);
-        return (ᠽ*)resource;
+        return (HRSRC__*)resource;
     }
 
-    // LoadResource
-    internal unsafe static void* ᜀ(ᜁ* module, ᠽ* resource) {
+    internal unsafe static void* LoadResource(HINSTANCE__* module, HRSRC__* resource) {
         void* data = resource->Data;
         return data;
     }
 
-    // LockResource
-    internal unsafe static void* azp(void* data) {
+    internal unsafe static void* LockResource(void* data) {
         return data;
     }
 
-    // SizeofResource
-    internal unsafe static uint azx(ᜁ* module, ᠽ* resource) {
+    internal unsafe static uint SizeofResource(HINSTANCE__* module, HRSRC__* resource) {
         uint size = resource->Size;
         return size;
     }
 
-    // memcmp
-    internal unsafe static int azb(void* first, void* second, ulong count) {
+    internal unsafe static int memcmp(void* first, void* second, ulong count) {
         int result = new ReadOnlySpan<byte>(first, (int)count).SequenceCompareTo(new ReadOnlySpan<byte>(second, (int)count));
         return result;
     }
 
-    // free
-    internal unsafe static void ᜂ(void* memory) {
+    internal unsafe static void free(void* memory) {
         NativeMemory.Free(memory);
         Released = memory;
     }
 
-    // operator delete
-    internal unsafe static void ays(void* memory) {
-        ᜂ(memory);
+    internal unsafe static void delete(void* memory) {
+        free(memory);
     }
 
-    // The release of the shared resource.
-    internal unsafe static void ᜀ(void* resource) {
-        ᜂ(resource);
+    internal unsafe static void FreeSharedResource(void* resource) {
+        free(resource);
     }
 
     // time()
@@ -198,8 +174,8 @@ internal partial class Module1
         return now;
     }
 
-    // RegisterClipboardFormatW: the same number for the same name; an empty name fails with 0.
-    internal unsafe static ushort awp(char* name) {
+    // The same number for the same name; an empty name fails with 0.
+    internal unsafe static ushort RegisterClipboardFormatW(char* name) {
         string text = new string(name);
         ushort format = 0;
         if (text.Length != 0 && !Formats.TryGetValue(text, out format)) {
@@ -209,8 +185,7 @@ internal partial class Module1
         return format;
     }
 
-    // GlobalDeleteAtom
-    internal static void awe(ushort format) {
+    internal static void GlobalDeleteAtom(ushort format) {
         foreach (KeyValuePair<string, ushort> entry in Formats) {
             if (entry.Value == format) {
                 Formats.Remove(entry.Key);
@@ -219,25 +194,21 @@ internal partial class Module1
         }
     }
 
-    // ImmGetContext
-    internal unsafe static ᡕ* ajo(ᜇ* window) {
-        ᡕ* context = window->Context;
+    internal unsafe static HIMC__* ImmGetContext(HWND__* window) {
+        HIMC__* context = window->Context;
         return context;
     }
 
-    // ImmGetOpenStatus
-    internal unsafe static int ᜀ(ᡕ* context) {
+    internal unsafe static int ImmGetOpenStatus(HIMC__* context) {
         int open = context->Open;
         return open;
     }
 
-    // ImmReleaseContext
-    internal unsafe static void ᜀ(ᜇ* window, ᡕ* context) {
+    internal unsafe static void ImmReleaseContext(HWND__* window, HIMC__* context) {
         context->Released++;
     }
 
-    // ImmNotifyIME
-    internal unsafe static int ᜀ(ᡕ* context, uint action, uint index, uint value) {
+    internal unsafe static int ImmNotifyIME(HIMC__* context, uint action, uint index, uint value) {
         context->Action = action;
         context->Index = index;
         int result = 1;
@@ -245,7 +216,7 @@ internal partial class Module1
     }
 
     // The window's value, used when no owner gives one.
-    internal unsafe static int ale(ᜇ* window) {
+    internal unsafe static int GetWindowValue(HWND__* window) {
         int value = window->Value;
         return value;
     }

@@ -14,7 +14,7 @@ public unsafe class Module1Tests
 
     private static (uint Message, long LParam) received;
 
-    private static long Procedure(ᜇ* window, uint message, ulong wParam, long lParam) {
+    private static long Procedure(HWND__* window, uint message, ulong wParam, long lParam) {
         received = (message, lParam);
         return message * 2L;
     }
@@ -25,7 +25,7 @@ public unsafe class Module1Tests
         Assert.Equal(Module1.PackKeyCode(0x1234, 1), Module1.PackKeyCode(0x1234, 0));
 
         ᝬ document = default;
-        ᜇ window = new ᜇ { Data = (long)&document };
+        HWND__ window = new HWND__ { Data = (long)&document };
         Module1.ra = 0u;
         Module1.SetPendingKeyAndNotify(&window, 63, 1);
         Assert.Equal((0u, 0u), (Module1.ra, document.Message));
@@ -69,7 +69,7 @@ public unsafe class Module1Tests
 
     [Fact]
     public void ResolveValueAsksTheOwnerFirstThenTheWindow() {
-        ᜇ window = new ᜇ { Value = 3 };
+        HWND__ window = new HWND__ { Value = 3 };
         Assert.Equal(7, Module1.ResolveValue(7, &window));
         Assert.Equal(3, Module1.ResolveValue(null, &window));
     }
@@ -100,10 +100,10 @@ public unsafe class Module1Tests
     [Fact]
     public void SendEditorMessageReachesTheWindowsDocument() {
         ᝬ document = new ᝬ { Value = 42 };
-        ᜇ window = new ᜇ { Data = (long)&document };
+        HWND__ window = new HWND__ { Data = (long)&document };
         Assert.Equal(42L, Module1.SendEditorMessage(&window, 77u, 5ul, 6L));
         Assert.Equal((77u, 5ul, 6L), (document.Message, document.WParam, document.LParam));
-        ᜇ bare = default;
+        HWND__ bare = default;
         Assert.Equal(0L, Module1.SendEditorMessage(&bare, 77u, 5ul, 6L));
     }
 
@@ -130,7 +130,7 @@ public unsafe class Module1Tests
         Assert.Equal(0, Module1.IsSecondPositionFirst(&document, &other, 0, &another, 0));
     }
 
-    private static string MenuOf(ᜊ* menu, ᝁ** items) {
+    private static string MenuOf(HMENU__* menu, ᝁ** items) {
         var entries = Module1.Menus[(int)menu - 1];
         Assert.All(entries, e => Assert.Equal(e.Flags == 2048u ? 0L : (long)items[e.Id], e.Item));
         return string.Join(" ", entries.Select(e => e.Flags == 2048u ? "-" : $"{e.Id}:{e.Flags}"));
@@ -222,15 +222,15 @@ public unsafe class Module1Tests
 
     [Fact]
     public void GuidsDifferByAnyByte() {
-        ᜀ first = default, second = default;
+        Guid first = default, second = default;
         Assert.False(Module1.GuidsDiffer(&first, &second));
-        second.Bytes[15] = 1;
+        ((byte*)&second)[15] = 1;
         Assert.True(Module1.GuidsDiffer(&first, &second));
     }
 
     [Fact]
     public void SendPointerMessageAnswersFromTheWindowProcedure() {
-        ᜇ window = new ᜇ { Procedure = (long)(delegate*<ᜇ*, uint, ulong, long, long>)&Procedure };
+        HWND__ window = new HWND__ { Procedure = (long)(delegate*<HWND__*, uint, ulong, long, long>)&Procedure };
         ᠺ data = default;
         Assert.Equal(42u, Module1.SendPointerMessage(&window, 21u, &data));
         Assert.Equal((21u, (long)&data), received);
@@ -238,13 +238,13 @@ public unsafe class Module1Tests
 
     [Fact]
     public void DialogTemplateComesFromTheModuleOrFromRp() {
-        ᜁ module = default;
-        ᠽ* found = stackalloc ᠽ[6];
+        HINSTANCE__ module = default;
+        HRSRC__* found = stackalloc HRSRC__[6];
         (IntPtr Module, ulong Id)[] places = { ((IntPtr)(&module), 100), (IntPtr.Zero, 100), (IntPtr.Zero, 500), (IntPtr.Zero, 400), (IntPtr.Zero, 600), (IntPtr.Zero, 200) };
         Module1.rp = null;
         Module1.Resources.Clear();
         for (int i = 0; i < places.Length; i++) {
-            found[i] = new ᠽ { Data = found + i, Size = (uint)(10 + i) };
+            found[i] = new HRSRC__ { Data = found + i, Size = (uint)(10 + i) };
             Module1.Resources[(places[i].Module, places[i].Id, 5L)] = (IntPtr)(found + i);
         }
         uint size = 0u;
@@ -261,9 +261,9 @@ public unsafe class Module1Tests
 
     [Fact]
     public void CloseHelperWindowPutsTheOldProcedureBackBeforeClosing() {
-        ᜇ helper = default;
+        HWND__ helper = default;
         Module1.po = &helper;
-        Module1.ᦋ = (long)(delegate*<ᜇ*, uint, ulong, long, long>)&Procedure;
+        Module1.ᦋ = (long)(delegate*<HWND__*, uint, ulong, long, long>)&Procedure;
         received = default;
         Module1.CloseHelperWindow();
         Assert.Equal((16u, 0L), received);
@@ -285,7 +285,8 @@ public unsafe class Module1Tests
         int response = 7;
         Assert.Equal(new int[6], new[] {
             Module1.OnFolderChange(null, null), Module1.OnSelectionChange(null, null), Module1.OnFolderChanging(null, null, null),
-            Module1.OnShareViolation(null, null, null, (ᡆ*)&response), Module1.OnOverwrite(null, null, null, (ᡅ*)&response),
+            Module1.OnShareViolation(null, null, null, (FDE_SHAREVIOLATION_RESPONSE*)&response),
+            Module1.OnOverwrite(null, null, null, (FDE_OVERWRITE_RESPONSE*)&response),
             Module1.OnButtonClicked(null, null, 1u) });
         Assert.Equal(7, response);
 
@@ -385,21 +386,21 @@ public unsafe class Module1Tests
 
     [Fact]
     public void InputMethodIsToldOnlyWhileOpen() {
-        ᡕ context = new ᡕ { Open = 1 };
+        HIMC__ context = new HIMC__ { Open = 1 };
         ᝬ document = new ᝬ { Value = 0x12345678 };
-        ᜇ window = new ᜇ { Context = &context };
+        HWND__ window = new HWND__ { Context = &context };
         Assert.Equal(1, Module1.SetDisplayMode(&window, 1));
         Assert.Equal((21u, 1u, 1), (context.Action, context.Index, context.Released));
         Assert.Equal(1, Module1.SetDisplayMode(&window, 0));
         Assert.Equal((21u, 4u, 2), (context.Action, context.Index, context.Released));
         Assert.Equal(0x1234, Module1.GetUpperStatus(&window, &document));
 
-        context = new ᡕ { Open = 0 };
+        context = new HIMC__ { Open = 0 };
         Assert.Equal(0, Module1.SetDisplayMode(&window, 1));
         Assert.Equal(0, Module1.GetUpperStatus(&window, &document));
         Assert.Equal((0u, 2), (context.Action, context.Released));
 
-        ᜇ bare = default;
+        HWND__ bare = default;
         Assert.Equal(0, Module1.SetDisplayMode(&bare, 1));
     }
 
