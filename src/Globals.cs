@@ -46,7 +46,7 @@ internal partial class Module1
     /// Appends item id to menu with state as its flags (0 enabled, 1 greyed) and items[id] as its
     /// text.
     /// </summary>
-    internal unsafe static void ᜀ(HWND__* window, ᝬ* document, HMENU__* menu, int id, ᝁ** items, uint state) {
+    internal unsafe static void AddMenuItem(HWND__* window, Document* document, HMENU__* menu, int id, char** items, uint state) {
         AppendMenuW(menu, state, (ulong)id, (long)items[id]);
     }
 }
@@ -66,10 +66,9 @@ internal struct kc { }
 internal struct bp { }
 internal struct gl { }
 internal struct hw { }
-internal struct ᠫ { }
-internal struct ᠼ { }
-internal struct ᡈ { }
+internal struct DataObject { }
+internal struct DropSource { }
+internal struct FileDialogEvents { }
 internal struct ᠧ { }
 internal struct ᠺ { }
-internal struct ᝁ { }
 internal struct ju { }

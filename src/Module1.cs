@@ -9,9 +9,9 @@ internal partial class Module1
         // more has a set bit in bits 6-11 or 12-15, so the packed value is never 0, and ra == 0
         // reliably means "nothing pending".
         if (keyCode >= 64 && ra == 0u) {
-            ᝬ* document = (ᝬ*)GlobalLock(GetWindowLongPtrW(window, 0));
+            Document* document = (Document*)GlobalLock(GetWindowLongPtrW(window, 0));
             ra = PackKeyCode(keyCode, count);
-            ᜀ(document, 1798, 0, 1u);
+            HandleDocumentMessage(document, 1798, 0, 1u);
             GlobalUnlock(GetWindowLongPtrW(window, 0));
         }
     }
@@ -59,7 +59,7 @@ internal partial class Module1
     internal unsafe static int ResolveValue(object owner, HWND__* window) {
         int result;
         if (owner != null) {
-            result = ᜀ(owner);
+            result = GetOwnerValue(owner);
         }
         else {
             result = GetWindowValue(window);
@@ -130,14 +130,14 @@ internal partial class Module1
     }
 
     internal unsafe static long SendEditorMessage(HWND__* window, uint message, ulong wParam, long lParam) {
-        ᝬ* document;
+        Document* document;
         long result = 0L;
 
         // GlobalUnlock is called only when GlobalLock yielded a document, which keeps the two calls
         // paired. With no document, the result is 0.
-        document = (ᝬ*)GlobalLock(GetWindowLongPtrW(window, 0));
+        document = (Document*)GlobalLock(GetWindowLongPtrW(window, 0));
         if (document != null) {
-            result = ᜀ(document, message, wParam, lParam);
+            result = HandleDocumentMessage(document, message, wParam, lParam);
             GlobalUnlock(GetWindowLongPtrW(window, 0));
         }
         return result;
@@ -211,12 +211,12 @@ internal partial class Module1
     /// its head, and whichever line is met first decides. If neither line is in the list, the
     /// result is 0.
     /// </summary>
-    internal unsafe static int IsSecondPositionFirst(ᝬ* list, ត* firstLine, ushort firstOffset, ត* secondLine, ushort secondOffset) {
+    internal unsafe static int IsSecondPositionFirst(Document* list, Line* firstLine, ushort firstOffset, Line* secondLine, ushort secondOffset) {
         if (firstLine == secondLine) {
             return secondOffset < firstOffset ? 1 : 0;
         }
 
-        ត* node = *(ត**)list;
+        Line* node = *(Line**)list;
         while (node != null) {
             if (node == firstLine) {
                 return 0;
@@ -224,20 +224,20 @@ internal partial class Module1
             if (node == secondLine) {
                 return 1;
             }
-            node = *(ត**)node;
+            node = *(Line**)node;
         }
         return 0;
     }
 
     /// <summary>
-    /// state is 1 when apj reports the document is not editable. Items 27 and 26 always get state
-    /// 0. Items 34, 25 and 33 are always added. Bits 4 and 16 each control two items. Items are
-    /// appended in call order.
+    /// state is 1 when IsDocumentEditable reports the document is not editable. Items 27 and 26
+    /// always get state 0. Items 34, 25 and 33 are always added. Bits 4 and 16 each control two
+    /// items. Items are appended in call order.
     /// </summary>
-    internal unsafe static HMENU__* BuildEditMenu(HWND__* window, ᝬ* document, int features, ᝁ** items) {
+    internal unsafe static HMENU__* BuildEditMenu(HWND__* window, Document* document, int features, char** items) {
         HMENU__* menu = CreatePopupMenu();
 
-        int editable = apj(document);
+        int editable = IsDocumentEditable(document);
         uint state;
         if (editable != 0) {
             state = 0u;
@@ -246,34 +246,34 @@ internal partial class Module1
             state = 1u;
         }
         if ((features & 4) != 0) {
-            ᜀ(window, document, menu, 26, items, 0u);
+            AddMenuItem(window, document, menu, 26, items, 0u);
         }
         if ((features & 8) != 0) {
-            ᜀ(window, document, menu, 28, items, state);
+            AddMenuItem(window, document, menu, 28, items, state);
         }
         if ((features & 16) != 0) {
-            ᜀ(window, document, menu, 27, items, 0u);
+            AddMenuItem(window, document, menu, 27, items, 0u);
         }
         if ((features & 32) != 0) {
-            ᜀ(window, document, menu, 29, items, state);
+            AddMenuItem(window, document, menu, 29, items, state);
         }
-        ᜀ(window, document, menu, 34, items, state);
+        AddMenuItem(window, document, menu, 34, items, state);
         if ((features & 4) != 0) {
-            ᜀ(window, document, menu, 35, items, state);
+            AddMenuItem(window, document, menu, 35, items, state);
         }
         if ((features & 16) != 0) {
-            ᜀ(window, document, menu, 36, items, state);
+            AddMenuItem(window, document, menu, 36, items, state);
         }
         AppendMenuW(menu, 2048u, 0ul, 0L);
-        ᜀ(window, document, menu, 25, items, state);
-        ᜀ(window, document, menu, 33, items, state);
+        AddMenuItem(window, document, menu, 25, items, state);
+        AddMenuItem(window, document, menu, 33, items, state);
         return menu;
     }
 
-    internal unsafe static HMENU__* BuildSelectionMenu(HWND__* window, ᝬ* document, ᝁ** items) {
+    internal unsafe static HMENU__* BuildSelectionMenu(HWND__* window, Document* document, char** items) {
         HMENU__* menu = CreatePopupMenu();
 
-        int editable = apj(document);
+        int editable = IsDocumentEditable(document);
         uint state;
         if (editable != 0) {
             state = 0u;
@@ -281,8 +281,8 @@ internal partial class Module1
         else {
             state = 1u;
         }
-        ᜀ(window, document, menu, 30, items, state);
-        ᜀ(window, document, menu, 31, items, state);
+        AddMenuItem(window, document, menu, 30, items, state);
+        AddMenuItem(window, document, menu, 31, items, state);
         return menu;
     }
 
@@ -299,8 +299,8 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static void ForwardWithMode(ju* item, ᜑ* target, ᠧ* source, uint kind, void* data, uint size) {
-        ᜀ(target, source, kind, data, size, 2u);
+    internal unsafe static void ForwardWithMode(ju* item, Entry* target, ᠧ* source, uint kind, void* data, uint size) {
+        ForwardToEntry(target, source, kind, data, size, 2u);
     }
 
     internal static uint BlendColors(uint firstColor, uint secondColor, uint weight, uint total) {
@@ -436,14 +436,14 @@ internal partial class Module1
     /// either way.
     /// </summary>
     internal unsafe static void* DeleteInstance(ᠬ* instance, uint flags) {
-        ᜀ(instance);
+        Destroy(instance);
         if ((flags & 1u) != 0u) {
             delete(instance);
         }
         return instance;
     }
 
-    internal unsafe static int GetCanonicalFormatEtc(ᠫ* self, FORMATETC* formatIn, FORMATETC* formatOut) {
+    internal unsafe static int GetCanonicalFormatEtc(DataObject* self, FORMATETC* formatIn, FORMATETC* formatOut) {
         // DATA_S_SAMEFORMATETC tells the caller to use formatIn as it is. formatOut is not
         // written.
         int result = 262448;
@@ -454,17 +454,17 @@ internal partial class Module1
     /// Advise sinks are not supported. DAdvise, DUnadvise and EnumDAdvise all return E_FAIL and
     /// write no output.
     /// </summary>
-    internal unsafe static int DAdvise(ᠫ* self, FORMATETC* format, uint advf, IAdviseSink* sink, uint* connection) {
+    internal unsafe static int DAdvise(DataObject* self, FORMATETC* format, uint advf, IAdviseSink* sink, uint* connection) {
         int result = -2147467259;
         return result;
     }
 
-    internal unsafe static int DUnadvise(ᠫ* self, uint connection) {
+    internal unsafe static int DUnadvise(DataObject* self, uint connection) {
         int result = -2147467259;
         return result;
     }
 
-    internal unsafe static int EnumDAdvise(ᠫ* self, IEnumSTATDATA** enumAdvise) {
+    internal unsafe static int EnumDAdvise(DataObject* self, IEnumSTATDATA** enumAdvise) {
         int result = -2147467259;
         return result;
     }
@@ -481,7 +481,7 @@ internal partial class Module1
     }
 
     internal unsafe static void* DeleteInstance(ᠻ* instance, uint flags) {
-        ᜀ(instance);
+        Destroy(instance);
         if ((flags & 1u) != 0u) {
             delete(instance);
         }
@@ -492,7 +492,7 @@ internal partial class Module1
     /// Escape cancels the drag even while the button is held (DRAGDROP_S_CANCEL). Releasing the
     /// left mouse button (MK_LBUTTON) drops (DRAGDROP_S_DROP). Otherwise S_OK continues the drag.
     /// </summary>
-    internal unsafe static int QueryContinueDrag(ᠼ* self, int escapePressed, uint keyState) {
+    internal unsafe static int QueryContinueDrag(DropSource* self, int escapePressed, uint keyState) {
         int result;
         if (escapePressed != 0) {
             result = 262401;
@@ -507,7 +507,7 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static int GiveFeedback(ᠼ* self, uint effect) {
+    internal unsafe static int GiveFeedback(DropSource* self, uint effect) {
         // DRAGDROP_S_USEDEFAULTCURSORS lets OLE draw the standard drag cursors.
         int result = 262402;
         return result;
@@ -594,13 +594,13 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static ᜑ* LookupEntry(ushort id) {
-        ᜑ* entry = aje(id);
+    internal unsafe static Entry* LookupEntry(ushort id) {
+        Entry* entry = FindEntry(id);
         return entry;
     }
 
-    internal unsafe static int GetEntryValue(ᜑ* entry) {
-        int value = ᜁ(entry);
+    internal unsafe static int GetEntryValue(Entry* entry) {
+        int value = ReadEntryValue(entry);
         return value;
     }
 
@@ -613,25 +613,17 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static int OnFolderChange(ᡈ* self, IFileDialog* dialog) {
+    internal unsafe static int OnFolderChange(FileDialogEvents* self, IFileDialog* dialog) {
         int result = 0;
         return result;
     }
 
-    internal unsafe static int OnSelectionChange(ᡈ* self, IFileDialog* dialog) {
+    internal unsafe static int OnSelectionChange(FileDialogEvents* self, IFileDialog* dialog) {
         int result = 0;
         return result;
     }
 
-    internal unsafe static int OnFolderChanging(ᡈ* self, IFileDialog* dialog, IShellItem* folder) {
-        int result = 0;
-        return result;
-    }
-
-    /// <summary>
-    /// Returns S_OK without writing response.
-    /// </summary>
-    internal unsafe static int OnShareViolation(ᡈ* self, IFileDialog* dialog, IShellItem* item, FDE_SHAREVIOLATION_RESPONSE* response) {
+    internal unsafe static int OnFolderChanging(FileDialogEvents* self, IFileDialog* dialog, IShellItem* folder) {
         int result = 0;
         return result;
     }
@@ -639,12 +631,20 @@ internal partial class Module1
     /// <summary>
     /// Returns S_OK without writing response.
     /// </summary>
-    internal unsafe static int OnOverwrite(ᡈ* self, IFileDialog* dialog, IShellItem* item, FDE_OVERWRITE_RESPONSE* response) {
+    internal unsafe static int OnShareViolation(FileDialogEvents* self, IFileDialog* dialog, IShellItem* item, FDE_SHAREVIOLATION_RESPONSE* response) {
         int result = 0;
         return result;
     }
 
-    internal unsafe static int OnButtonClicked(ᡈ* self, IFileDialogCustomize* customize, uint controlId) {
+    /// <summary>
+    /// Returns S_OK without writing response.
+    /// </summary>
+    internal unsafe static int OnOverwrite(FileDialogEvents* self, IFileDialog* dialog, IShellItem* item, FDE_OVERWRITE_RESPONSE* response) {
+        int result = 0;
+        return result;
+    }
+
+    internal unsafe static int OnButtonClicked(FileDialogEvents* self, IFileDialogCustomize* customize, uint controlId) {
         int result = 0;
         return result;
     }
@@ -972,7 +972,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static ushort GetUpperStatus(HWND__* window, ᝬ* document) {
+    internal unsafe static ushort GetUpperStatus(HWND__* window, Document* document) {
         HIMC__* context;
         ushort result = 0;
 
@@ -980,7 +980,7 @@ internal partial class Module1
         // The context is handed back through ImmReleaseContext whether or not the check passes.
         if (context != null) {
             if (ImmGetOpenStatus(context) != 0) {
-                result = (ushort)((ᜀ(window, document, 0u, 0, 1u) >> 16) & 65535);
+                result = (ushort)((QueryEditor(window, document, 0u, 0, 1u) >> 16) & 65535);
             }
             ImmReleaseContext(window, context);
         }
@@ -1009,6 +1009,6 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static void HandleUpdate(HWND__* window, ᜑ* entry, ᝬ* document) {
+    internal unsafe static void HandleUpdate(HWND__* window, Entry* entry, Document* document) {
     }
 }

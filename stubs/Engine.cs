@@ -8,9 +8,9 @@ using System.Collections.Generic;
 /// <summary>
 /// A document: its first field points to its first line. It keeps the last message it was sent.
 /// </summary>
-internal unsafe struct ᝬ
+internal unsafe struct Document
 {
-    internal ត* First;
+    internal Line* First;
     // Nonzero while the document can be edited.
     internal int Editable;
     // What the document answers a message or an editor query with.
@@ -23,15 +23,15 @@ internal unsafe struct ᝬ
 /// <summary>
 /// A line: its first field points to the next.
 /// </summary>
-internal unsafe struct ត
+internal unsafe struct Line
 {
-    internal ត* Next;
+    internal Line* Next;
 }
 
 /// <summary>
 /// An entry: its value, and what was last handed to it.
 /// </summary>
-internal unsafe struct ᜑ
+internal unsafe struct Entry
 {
     internal int Value;
     internal uint Kind;
@@ -61,11 +61,11 @@ internal struct ᠻ
 
 internal partial class Module1
 {
-    // The entries that aje finds, by id.
+    // The entries that FindEntry finds, by id.
     internal static readonly Dictionary<ushort, IntPtr> Entries = new();
 
     // The document's message handler.
-    internal unsafe static long ᜀ(ᝬ* document, uint message, ulong wParam, long lParam) {
+    internal unsafe static long HandleDocumentMessage(Document* document, uint message, ulong wParam, long lParam) {
         document->Message = message;
         document->WParam = wParam;
         document->LParam = lParam;
@@ -73,29 +73,29 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static int apj(ᝬ* document) {
+    internal unsafe static int IsDocumentEditable(Document* document) {
         int editable = document->Editable;
         return editable;
     }
 
     // An editor query.
-    internal unsafe static int ᜀ(HWND__* window, ᝬ* document, uint query, int argument, uint flags) {
+    internal unsafe static int QueryEditor(HWND__* window, Document* document, uint query, int argument, uint flags) {
         int result = (int)document->Value;
         return result;
     }
 
-    internal unsafe static ᜑ* aje(ushort id) {
+    internal unsafe static Entry* FindEntry(ushort id) {
         IntPtr entry;
         Entries.TryGetValue(id, out entry);
-        return (ᜑ*)entry;
+        return (Entry*)entry;
     }
 
-    internal unsafe static int ᜁ(ᜑ* entry) {
+    internal unsafe static int ReadEntryValue(Entry* entry) {
         int value = entry->Value;
         return value;
     }
 
-    internal unsafe static void ᜀ(ᜑ* target, ᠧ* source, uint kind, void* data, uint size, uint mode) {
+    internal unsafe static void ForwardToEntry(Entry* target, ᠧ* source, uint kind, void* data, uint size, uint mode) {
         target->Kind = kind;
         target->Data = data;
         target->Size = size;
@@ -117,16 +117,16 @@ internal partial class Module1
         return set;
     }
 
-    internal unsafe static void ᜀ(ᠬ* instance) {
+    internal unsafe static void Destroy(ᠬ* instance) {
         instance->Destroyed = true;
     }
 
-    internal unsafe static void ᜀ(ᠻ* instance) {
+    internal unsafe static void Destroy(ᠻ* instance) {
         instance->Destroyed = true;
     }
 
     // The owner's value.
-    internal static int ᜀ(object owner) {
+    internal static int GetOwnerValue(object owner) {
         int value = Convert.ToInt32(owner);
         return value;
     }

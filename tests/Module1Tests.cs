@@ -24,7 +24,7 @@ public unsafe class Module1Tests
         Assert.Equal(0x01030834u, Module1.PackKeyCode(0x1234, 3));
         Assert.Equal(Module1.PackKeyCode(0x1234, 1), Module1.PackKeyCode(0x1234, 0));
 
-        ᝬ document = default;
+        Document document = default;
         HWND__ window = new HWND__ { Data = (long)&document };
         Module1.ra = 0u;
         Module1.SetPendingKeyAndNotify(&window, 63, 1);
@@ -99,7 +99,7 @@ public unsafe class Module1Tests
 
     [Fact]
     public void SendEditorMessageReachesTheWindowsDocument() {
-        ᝬ document = new ᝬ { Value = 42 };
+        Document document = new Document { Value = 42 };
         HWND__ window = new HWND__ { Data = (long)&document };
         Assert.Equal(42L, Module1.SendEditorMessage(&window, 77u, 5ul, 6L));
         Assert.Equal((77u, 5ul, 6L), (document.Message, document.WParam, document.LParam));
@@ -118,11 +118,11 @@ public unsafe class Module1Tests
 
     [Fact]
     public void SecondPositionIsFirstByOffsetOrByTheLineList() {
-        ត last = default;
-        ត middle = new ត { Next = &last };
-        ត head = new ត { Next = &middle };
-        ត other = default, another = default;
-        ᝬ document = new ᝬ { First = &head };
+        Line last = default;
+        Line middle = new Line { Next = &last };
+        Line head = new Line { Next = &middle };
+        Line other = default, another = default;
+        Document document = new Document { First = &head };
         Assert.Equal(1, Module1.IsSecondPositionFirst(&document, &middle, 5, &middle, 3));
         Assert.Equal(0, Module1.IsSecondPositionFirst(&document, &middle, 3, &middle, 3));
         Assert.Equal(1, Module1.IsSecondPositionFirst(&document, &last, 0, &middle, 9));
@@ -130,7 +130,7 @@ public unsafe class Module1Tests
         Assert.Equal(0, Module1.IsSecondPositionFirst(&document, &other, 0, &another, 0));
     }
 
-    private static string MenuOf(HMENU__* menu, ᝁ** items) {
+    private static string MenuOf(HMENU__* menu, char** items) {
         var entries = Module1.Menus[(int)menu - 1];
         Assert.All(entries, e => Assert.Equal(e.Flags == 2048u ? 0L : (long)items[e.Id], e.Item));
         return string.Join(" ", entries.Select(e => e.Flags == 2048u ? "-" : $"{e.Id}:{e.Flags}"));
@@ -138,12 +138,12 @@ public unsafe class Module1Tests
 
     [Fact]
     public void MenusGreyTheirItemsOnADocumentThatCantBeEdited() {
-        ᝁ** items = stackalloc ᝁ*[40];
+        char** items = stackalloc char*[40];
         for (int i = 0; i < 40; i++) {
-            items[i] = (ᝁ*)(1000 + i);
+            items[i] = (char*)(1000 + i);
         }
-        ᝬ editable = new ᝬ { Editable = 1 };
-        ᝬ readOnly = default;
+        Document editable = new Document { Editable = 1 };
+        Document readOnly = default;
         Assert.Equal("26:0 28:0 27:0 29:0 34:0 35:0 36:0 - 25:0 33:0", MenuOf(Module1.BuildEditMenu(null, &editable, 60, items), items));
         Assert.Equal("26:0 28:1 27:0 29:1 34:1 35:1 36:1 - 25:1 33:1", MenuOf(Module1.BuildEditMenu(null, &readOnly, 60, items), items));
         Assert.Equal("34:0 - 25:0 33:0", MenuOf(Module1.BuildEditMenu(null, &editable, 0, items), items));
@@ -161,7 +161,7 @@ public unsafe class Module1Tests
         Module1.ResetItem((ju*)&item);
         Assert.Equal(0, Module1.IsItemActive((ju*)&item));
 
-        ᜑ target = default;
+        Entry target = default;
         byte data = 0;
         Module1.ForwardWithMode((ju*)&item, &target, null, 9u, &data, 4u);
         Assert.True(target.Data == &data);
@@ -272,7 +272,7 @@ public unsafe class Module1Tests
 
     [Fact]
     public void EntriesAreFoundByIdAndRead() {
-        ᜑ entry = new ᜑ { Value = 5 };
+        Entry entry = new Entry { Value = 5 };
         Module1.Entries.Clear();
         Module1.Entries[7] = (IntPtr)(&entry);
         Assert.True(Module1.LookupEntry(7) == &entry);
@@ -387,7 +387,7 @@ public unsafe class Module1Tests
     [Fact]
     public void InputMethodIsToldOnlyWhileOpen() {
         HIMC__ context = new HIMC__ { Open = 1 };
-        ᝬ document = new ᝬ { Value = 0x12345678 };
+        Document document = new Document { Value = 0x12345678 };
         HWND__ window = new HWND__ { Context = &context };
         Assert.Equal(1, Module1.SetDisplayMode(&window, 1));
         Assert.Equal((21u, 1u, 1), (context.Action, context.Index, context.Released));
