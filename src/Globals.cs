@@ -1,27 +1,25 @@
 internal partial class Module1
 {
     // The pending key, packed; 0 means none.
-    internal static uint ra;
+    internal static uint PendingKey;
 
     // The module the program's own resources come from; null means the program itself.
-    internal unsafe static HINSTANCE__* rp;
+    internal unsafe static HINSTANCE__* ResourceModule;
 
     // The helper window, and the window procedure it had before the program replaced it.
-    internal unsafe static HWND__* po;
-    internal static long ᦋ;
+    internal unsafe static HWND__* HelperWindow;
+    internal static long PreviousHelperProcedure;
 
-    // A shared buffer and its length.
-    internal unsafe static void* ym;
-    internal static int rx;
+    internal unsafe static void* SharedBuffer;
+    internal static int SharedBufferLength;
 
-    // The active clipboard format.
-    internal static ushort rq;
+    internal static ushort ActiveFormat;
 
     // The shared resource, and the three things that use it.
-    internal unsafe static void* yq;
-    internal unsafe static void* ᤅ;
-    internal unsafe static void* ᤆ;
-    internal unsafe static void* ᢝ;
+    internal unsafe static void* SharedResource;
+    internal unsafe static void* FirstResourceUser;
+    internal unsafe static void* SecondResourceUser;
+    internal unsafe static void* ThirdResourceUser;
 
     /// <summary>
     /// Reads a stored time: text holds seconds since 1970 as decimal digits, XORed with key. A text

@@ -6,11 +6,11 @@ internal partial class Module1
 {
     internal unsafe static void SetPendingKeyAndNotify(HWND__* window, ushort keyCode, uint count) {
         // A key is stored only when none is pending. Codes below 64 are ignored. Any code of 64 or
-        // more has a set bit in bits 6-11 or 12-15, so the packed value is never 0, and ra == 0
-        // reliably means "nothing pending".
-        if (keyCode >= 64 && ra == 0u) {
+        // more has a set bit in bits 6-11 or 12-15, so the packed value is never 0, and
+        // PendingKey == 0 reliably means "nothing pending".
+        if (keyCode >= 64 && PendingKey == 0u) {
             Document* document = (Document*)GlobalLock(GetWindowLongPtrW(window, 0));
-            ra = PackKeyCode(keyCode, count);
+            PendingKey = PackKeyCode(keyCode, count);
             HandleDocumentMessage(document, 1798, 0, 1u);
             GlobalUnlock(GetWindowLongPtrW(window, 0));
         }
@@ -18,8 +18,8 @@ internal partial class Module1
 
     internal static void SetPendingKey(ushort keyCode, uint count) {
         // Same gate as SetPendingKeyAndNotify, but the document gets no message.
-        if (keyCode >= 64 && ra == 0u) {
-            ra = PackKeyCode(keyCode, count);
+        if (keyCode >= 64 && PendingKey == 0u) {
+            PendingKey = PackKeyCode(keyCode, count);
         }
     }
 
@@ -116,8 +116,8 @@ internal partial class Module1
         int scaled;
         short result = 1;
 
-        // Outside the open range 100-800, or for a value of 0, the result is always 1. Scaled values
-        // above 20 become 5.
+        // Outside the open range 100-800, or for a value of 0, the result is always 1. Scaled
+        // values above 20 become 5.
         if (resolution > 100 && resolution < 800 && value != 0) {
             scaled = value * resolution;
             scaled = scaled / Math.Min(144000, scaled);
@@ -514,9 +514,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// A passed module is searched alone, under the id as given. Without one, rp is searched under
-    /// a variant-shifted id. Both paths fall back to the unshifted id in rp. Ids are truncated to
-    /// 16 bits.
+    /// A passed module is searched alone, under the id as given. Without one, ResourceModule is
+    /// searched under a variant-shifted id. Both paths fall back to the unshifted id in
+    /// ResourceModule. Ids are truncated to 16 bits.
     /// </summary>
     internal unsafe static DLGTEMPLATE* LoadDialogTemplate(int dialogId, ushort variant, HINSTANCE__* module, uint* size) {
         HRSRC__* resource;
@@ -553,23 +553,23 @@ internal partial class Module1
                 break;
             }
 
-            resource = FindResourceW(rp, (ulong)(ushort)id, 5L);
+            resource = FindResourceW(ResourceModule, (ulong)(ushort)id, 5L);
             if (resource != null) {
-                data = LoadResource(rp, resource);
+                data = LoadResource(ResourceModule, resource);
                 template = (DLGTEMPLATE*)LockResource(data);
                 if (size != null) {
-                    *size = (uint)SizeofResource(rp, resource);
+                    *size = (uint)SizeofResource(ResourceModule, resource);
                 }
             }
         }
 
         if (template == null) {
-            resource = FindResourceW(rp, (ulong)(ushort)dialogId, 5L);
+            resource = FindResourceW(ResourceModule, (ulong)(ushort)dialogId, 5L);
             if (resource != null) {
-                data = LoadResource(rp, resource);
+                data = LoadResource(ResourceModule, resource);
                 template = (DLGTEMPLATE*)LockResource(data);
                 if (size != null) {
-                    *size = (uint)SizeofResource(rp, resource);
+                    *size = (uint)SizeofResource(ResourceModule, resource);
                 }
             }
         }
@@ -578,11 +578,12 @@ internal partial class Module1
 
     internal unsafe static void CloseHelperWindow()
     {
-        // ᦋ and po are read before they are cleared, so these steps must stay in this order.
-        SetWindowLongPtrW(po, -4, ᦋ);
-        ᦋ = 0L;
-        SendMessageW(po, 16u, 0ul, 0L);
-        po = null;
+        // PreviousHelperProcedure and HelperWindow are read before they are cleared, so these steps
+        // must stay in this order.
+        SetWindowLongPtrW(HelperWindow, -4, PreviousHelperProcedure);
+        PreviousHelperProcedure = 0L;
+        SendMessageW(HelperWindow, 16u, 0ul, 0L);
+        HelperWindow = null;
     }
 
     internal unsafe static int CheckFormatDestination(char* buffer, ulong count, ulong maxCount) {
@@ -927,25 +928,25 @@ internal partial class Module1
 
     internal unsafe static void ReleaseSharedBuffer()
     {
-        // ym and rx are cleared together, so a second call does nothing.
-        if (ym != null) {
-            free(ym);
-            ym = null;
-            rx = 0;
+        // SharedBuffer and SharedBufferLength are cleared together, so a second call does nothing.
+        if (SharedBuffer != null) {
+            free(SharedBuffer);
+            SharedBuffer = null;
+            SharedBufferLength = 0;
         }
     }
 
     /// <summary>
     /// Kinds below 3 are stored as they are; a negative kind wraps when cast to ushort. Kind 3
-    /// registers the name through RegisterClipboardFormatW. A failed registration leaves rq unchanged
-    /// and returns 0.
+    /// registers the name through RegisterClipboardFormatW. A failed registration leaves
+    /// ActiveFormat unchanged and returns 0.
     /// </summary>
     internal unsafe static int SetActiveFormat(int kind, char* name) {
         int result = 0;
 
         ushort format;
         if (kind < 3) {
-            rq = (ushort)kind;
+            ActiveFormat = (ushort)kind;
             result = 1;
         }
         else if (kind == 3 && name != null) {
@@ -953,10 +954,10 @@ internal partial class Module1
             if (format != 0) {
                 // Only values of 3 or more came from RegisterClipboardFormatW, so only those are
                 // handed to GlobalDeleteAtom before being replaced.
-                if (rq >= 3) {
-                    GlobalDeleteAtom(rq);
+                if (ActiveFormat >= 3) {
+                    GlobalDeleteAtom(ActiveFormat);
                 }
-                rq = format;
+                ActiveFormat = format;
                 result = 1;
             }
         }
@@ -965,10 +966,10 @@ internal partial class Module1
 
     internal unsafe static void ReleaseSharedResource()
     {
-        // The shared resource is freed only once none of ᤅ, ᤆ and ᢝ remain.
-        if (yq != null && ᤅ == null && ᤆ == null && ᢝ == null) {
-            FreeSharedResource(yq);
-            yq = null;
+        // The shared resource is freed only once none of its three users remain.
+        if (SharedResource != null && FirstResourceUser == null && SecondResourceUser == null && ThirdResourceUser == null) {
+            FreeSharedResource(SharedResource);
+            SharedResource = null;
         }
     }
 

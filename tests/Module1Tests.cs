@@ -26,24 +26,24 @@ public unsafe class Module1Tests
 
         Document document = default;
         HWND__ window = new HWND__ { Data = (long)&document };
-        Module1.ra = 0u;
+        Module1.PendingKey = 0u;
         Module1.SetPendingKeyAndNotify(&window, 63, 1);
-        Assert.Equal((0u, 0u), (Module1.ra, document.Message));
+        Assert.Equal((0u, 0u), (Module1.PendingKey, document.Message));
         Module1.SetPendingKeyAndNotify(&window, 0x1234, 3);
-        Assert.Equal(0x01030834u, Module1.ra);
+        Assert.Equal(0x01030834u, Module1.PendingKey);
         Assert.Equal((1798u, 0ul, 1L), (document.Message, document.WParam, document.LParam));
 
         document.Message = 0u;
         Module1.SetPendingKeyAndNotify(&window, 0x4321, 1);
         Module1.SetPendingKey(0x4321, 1);
-        Assert.Equal((0x01030834u, 0u), (Module1.ra, document.Message));
+        Assert.Equal((0x01030834u, 0u), (Module1.PendingKey, document.Message));
 
-        Module1.ra = 0u;
+        Module1.PendingKey = 0u;
         Module1.SetPendingKey(63, 1);
-        Assert.Equal(0u, Module1.ra);
+        Assert.Equal(0u, Module1.PendingKey);
         Module1.SetPendingKey(0x1234, 3);
-        Assert.Equal((0x01030834u, 0u), (Module1.ra, document.Message));
-        Module1.ra = 0u;
+        Assert.Equal((0x01030834u, 0u), (Module1.PendingKey, document.Message));
+        Module1.PendingKey = 0u;
     }
 
     [Fact]
@@ -237,11 +237,11 @@ public unsafe class Module1Tests
     }
 
     [Fact]
-    public void DialogTemplateComesFromTheModuleOrFromRp() {
+    public void DialogTemplateComesFromTheModuleOrFromTheResourceModule() {
         HINSTANCE__ module = default;
         HRSRC__* found = stackalloc HRSRC__[6];
         (IntPtr Module, ulong Id)[] places = { ((IntPtr)(&module), 100), (IntPtr.Zero, 100), (IntPtr.Zero, 500), (IntPtr.Zero, 400), (IntPtr.Zero, 600), (IntPtr.Zero, 200) };
-        Module1.rp = null;
+        Module1.ResourceModule = null;
         Module1.Resources.Clear();
         for (int i = 0; i < places.Length; i++) {
             found[i] = new HRSRC__ { Data = found + i, Size = (uint)(10 + i) };
@@ -262,12 +262,12 @@ public unsafe class Module1Tests
     [Fact]
     public void CloseHelperWindowPutsTheOldProcedureBackBeforeClosing() {
         HWND__ helper = default;
-        Module1.po = &helper;
-        Module1.ᦋ = (long)(delegate*<HWND__*, uint, ulong, long, long>)&Procedure;
+        Module1.HelperWindow = &helper;
+        Module1.PreviousHelperProcedure = (long)(delegate*<HWND__*, uint, ulong, long, long>)&Procedure;
         received = default;
         Module1.CloseHelperWindow();
         Assert.Equal((16u, 0L), received);
-        Assert.True(Module1.po == null && Module1.ᦋ == 0L);
+        Assert.True(Module1.HelperWindow == null && Module1.PreviousHelperProcedure == 0L);
     }
 
     [Fact]
@@ -343,44 +343,44 @@ public unsafe class Module1Tests
     [Fact]
     public void SharedStateIsReleasedOnce() {
         void* buffer = NativeMemory.Alloc(8);
-        Module1.ym = buffer;
-        Module1.rx = 8;
+        Module1.SharedBuffer = buffer;
+        Module1.SharedBufferLength = 8;
         Module1.ReleaseSharedBuffer();
-        Assert.True(Module1.Released == buffer && Module1.ym == null && Module1.rx == 0);
+        Assert.True(Module1.Released == buffer && Module1.SharedBuffer == null && Module1.SharedBufferLength == 0);
         Module1.Released = null;
         Module1.ReleaseSharedBuffer();
         Assert.True(Module1.Released == null);
 
         void* resource = NativeMemory.Alloc(8);
-        Module1.yq = resource;
+        Module1.SharedResource = resource;
         for (int user = 0; user < 3; user++) {
-            Module1.ᤅ = user == 0 ? resource : null;
-            Module1.ᤆ = user == 1 ? resource : null;
-            Module1.ᢝ = user == 2 ? resource : null;
+            Module1.FirstResourceUser = user == 0 ? resource : null;
+            Module1.SecondResourceUser = user == 1 ? resource : null;
+            Module1.ThirdResourceUser = user == 2 ? resource : null;
             Module1.ReleaseSharedResource();
-            Assert.True(Module1.yq == resource && Module1.Released == null);
+            Assert.True(Module1.SharedResource == resource && Module1.Released == null);
         }
-        Module1.ᢝ = null;
+        Module1.ThirdResourceUser = null;
         Module1.ReleaseSharedResource();
-        Assert.True(Module1.Released == resource && Module1.yq == null);
+        Assert.True(Module1.Released == resource && Module1.SharedResource == null);
     }
 
     [Fact]
     public void ActiveFormatKeepsKindsOrRegistersNames() {
         Module1.Formats.Clear();
-        Module1.rq = 0;
+        Module1.ActiveFormat = 0;
         fixed (char* first = "First", second = "Second", empty = "") {
             Assert.Equal(1, Module1.SetActiveFormat(2, null));
-            Assert.Equal(2, Module1.rq);
+            Assert.Equal(2, Module1.ActiveFormat);
             Assert.Equal(1, Module1.SetActiveFormat(3, first));
-            Assert.Equal(Module1.Formats["First"], Module1.rq);
+            Assert.Equal(Module1.Formats["First"], Module1.ActiveFormat);
             Assert.Equal(1, Module1.SetActiveFormat(3, second));
-            Assert.Equal(Module1.Formats["Second"], Module1.rq);
+            Assert.Equal(Module1.Formats["Second"], Module1.ActiveFormat);
             Assert.False(Module1.Formats.ContainsKey("First"));
             Assert.Equal(1, Module1.SetActiveFormat(1, null));
             Assert.True(Module1.Formats.ContainsKey("Second"));
             Assert.Equal(new[] { 0, 0, 0 }, new[] { Module1.SetActiveFormat(3, empty), Module1.SetActiveFormat(3, null), Module1.SetActiveFormat(4, first) });
-            Assert.Equal(1, Module1.rq);
+            Assert.Equal(1, Module1.ActiveFormat);
         }
     }
 
