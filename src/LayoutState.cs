@@ -36,12 +36,10 @@ internal partial struct LayoutState {
         ᜁ = other.ᜁ;
         ᜂ = other.ᜂ;
         ᜃ = other.ᜃ;
-        ref Bounds reference = ref ᜆ;
-        reference = other.ᜆ;
+        ᜆ = other.ᜆ;
         ᜄ = other.ᜄ;
         ᜅ = other.ᜅ;
-        ref Palette reference2 = ref ᜇ;
-        reference2 = other.ᜇ;
+        ᜇ = other.ᜇ;
         ᜉ = other.ᜉ;
         ᜊ = other.ᜊ;
         ᜋ = other.ᜋ;

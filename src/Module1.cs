@@ -72,43 +72,37 @@ internal partial class Module1
         // GCHandle.Alloc makes a Normal handle that keeps value reachable until the handle is
         // freed.
         if (*(IntPtr*)slot == IntPtr.Zero) {
-            IntPtr handle = (IntPtr)GCHandle.Alloc(value);
-            *(IntPtr*)slot = handle;
+            *(IntPtr*)slot = (IntPtr)GCHandle.Alloc(value);
         }
     }
 
     internal unsafe static void AttachHandle(fz* slot, ᜧ value) {
         if (*(IntPtr*)slot == IntPtr.Zero) {
-            IntPtr handle = (IntPtr)GCHandle.Alloc(value);
-            *(IntPtr*)slot = handle;
+            *(IntPtr*)slot = (IntPtr)GCHandle.Alloc(value);
         }
     }
 
     internal unsafe static void AttachHandle(kc* slot, ka value) {
         if (*(IntPtr*)slot == IntPtr.Zero) {
-            IntPtr handle = (IntPtr)GCHandle.Alloc(value);
-            *(IntPtr*)slot = handle;
+            *(IntPtr*)slot = (IntPtr)GCHandle.Alloc(value);
         }
     }
 
     internal unsafe static void AttachHandle(bp* slot, ab value) {
         if (*(IntPtr*)slot == IntPtr.Zero) {
-            IntPtr handle = (IntPtr)GCHandle.Alloc(value);
-            *(IntPtr*)slot = handle;
+            *(IntPtr*)slot = (IntPtr)GCHandle.Alloc(value);
         }
     }
 
     internal unsafe static void AttachHandle(gl* slot, ak value) {
         if (*(IntPtr*)slot == IntPtr.Zero) {
-            IntPtr handle = (IntPtr)GCHandle.Alloc(value);
-            *(IntPtr*)slot = handle;
+            *(IntPtr*)slot = (IntPtr)GCHandle.Alloc(value);
         }
     }
 
     internal unsafe static void AttachHandle(hw* slot, hs value) {
         if (*(IntPtr*)slot == IntPtr.Zero) {
-            IntPtr handle = (IntPtr)GCHandle.Alloc(value);
-            *(IntPtr*)slot = handle;
+            *(IntPtr*)slot = (IntPtr)GCHandle.Alloc(value);
         }
     }
 
@@ -531,7 +525,7 @@ internal partial class Module1
                 // size is optional. It is written only when a resource was found, so callers must
                 // not read it after a null result.
                 if (size != null) {
-                    *size = (uint)SizeofResource(module, resource);
+                    *size = SizeofResource(module, resource);
                 }
             }
         }
@@ -558,7 +552,7 @@ internal partial class Module1
                 data = LoadResource(ResourceModule, resource);
                 template = (DLGTEMPLATE*)LockResource(data);
                 if (size != null) {
-                    *size = (uint)SizeofResource(ResourceModule, resource);
+                    *size = SizeofResource(ResourceModule, resource);
                 }
             }
         }
@@ -569,7 +563,7 @@ internal partial class Module1
                 data = LoadResource(ResourceModule, resource);
                 template = (DLGTEMPLATE*)LockResource(data);
                 if (size != null) {
-                    *size = (uint)SizeofResource(ResourceModule, resource);
+                    *size = SizeofResource(ResourceModule, resource);
                 }
             }
         }

@@ -35,28 +35,25 @@ internal unsafe partial struct StateSnapshot
     public void CopyFrom(ref StateSnapshot source)
     {
         Header = source.Header;
-        this.Value1 = source.Value1;
-        this.Value2 = source.Value2;
-        this.Value3 = source.Value3;
-        // Assigning through the ref local writes into this record's own Block field.
-        ref StateBlock block = ref this.Block;
-        block = source.Block;
-        this.Value4 = source.Value4;
-        this.Value5 = source.Value5;
-        ref StateExtension extension = ref this.Extension;
-        extension = source.Extension;
-        this.Value6 = source.Value6;
-        this.Value7 = source.Value7;
-        this.Value8 = source.Value8;
-        this.Value9 = source.Value9;
-        this.Value10 = source.Value10;
-        this.Value11 = source.Value11;
-        this.Value12 = source.Value12;
-        this.Value13 = source.Value13;
-        this.Value14 = source.Value14;
+        Value1 = source.Value1;
+        Value2 = source.Value2;
+        Value3 = source.Value3;
+        Block = source.Block;
+        Value4 = source.Value4;
+        Value5 = source.Value5;
+        Extension = source.Extension;
+        Value6 = source.Value6;
+        Value7 = source.Value7;
+        Value8 = source.Value8;
+        Value9 = source.Value9;
+        Value10 = source.Value10;
+        Value11 = source.Value11;
+        Value12 = source.Value12;
+        Value13 = source.Value13;
+        Value14 = source.Value14;
         Value15 = source.Value15;
         Value16 = source.Value16;
-        this.Value17 = source.Value17;
+        Value17 = source.Value17;
         Value18 = source.Value18;
         Value19 = source.Value19;
         Value20 = source.Value20;
