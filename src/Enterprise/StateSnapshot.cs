@@ -1,7 +1,7 @@
 using System;
 
 // A struct of its own that shares StateSnapshot's name, so its CopyFrom and Reset don't clash
-// with those in StateSnapshot.cs.
+// with those of the StateSnapshot in src/StateSnapshot.cs.
 namespace Enterprise;
 
 internal partial struct StateSnapshot
