@@ -69,4 +69,4 @@ internal struct DropSource { }
 internal struct FileDialogEvents { }
 internal struct ᠧ { }
 internal struct ᠺ { }
-internal struct ju { }
+internal struct Item { }

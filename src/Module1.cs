@@ -280,11 +280,11 @@ internal partial class Module1
         return menu;
     }
 
-    internal unsafe static void ResetItem(ju* item) {
-        awy((ᝍ*)item);
+    internal unsafe static void ResetItem(Item* item) {
+        ResetState((ᝍ*)item);
     }
 
-    internal unsafe static int IsItemActive(ju* item) {
+    internal unsafe static int IsItemActive(Item* item) {
         // The item counts as active if either check is true.
         int result = ᜁ((ᝍ*)item) ? 1 : 0;
         if (awz((ᝍ*)item)) {
@@ -293,7 +293,7 @@ internal partial class Module1
         return result;
     }
 
-    internal unsafe static void ForwardWithMode(ju* item, Entry* target, ᠧ* source, uint kind, void* data, uint size) {
+    internal unsafe static void ForwardWithMode(Item* item, Entry* target, ᠧ* source, uint kind, void* data, uint size) {
         ForwardToEntry(target, source, kind, data, size, 2u);
     }
 

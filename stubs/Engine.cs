@@ -102,7 +102,7 @@ internal partial class Module1
         target->Mode = mode;
     }
 
-    internal unsafe static void awy(ᝍ* item) {
+    internal unsafe static void ResetState(ᝍ* item) {
         item->First = false;
         item->Second = false;
     }

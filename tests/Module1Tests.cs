@@ -154,16 +154,16 @@ public unsafe class Module1Tests
     [Fact]
     public void ItemIsActiveUntilResetAndForwardsInMode2() {
         ᝍ item = new ᝍ { First = true };
-        Assert.Equal(1, Module1.IsItemActive((ju*)&item));
+        Assert.Equal(1, Module1.IsItemActive((Item*)&item));
         item = new ᝍ { Second = true };
-        Assert.Equal(1, Module1.IsItemActive((ju*)&item));
+        Assert.Equal(1, Module1.IsItemActive((Item*)&item));
         item.First = true;
-        Module1.ResetItem((ju*)&item);
-        Assert.Equal(0, Module1.IsItemActive((ju*)&item));
+        Module1.ResetItem((Item*)&item);
+        Assert.Equal(0, Module1.IsItemActive((Item*)&item));
 
         Entry target = default;
         byte data = 0;
-        Module1.ForwardWithMode((ju*)&item, &target, null, 9u, &data, 4u);
+        Module1.ForwardWithMode((Item*)&item, &target, null, 9u, &data, 4u);
         Assert.True(target.Data == &data);
         Assert.Equal((9u, 4u, 2u), (target.Kind, target.Size, target.Mode));
     }
