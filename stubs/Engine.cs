@@ -78,7 +78,6 @@ internal partial class Module1
         return editable;
     }
 
-    // An editor query.
     internal unsafe static int QueryEditor(HWND__* window, Document* document, uint query, int argument, uint flags) {
         int result = (int)document->Value;
         return result;
@@ -125,7 +124,6 @@ internal partial class Module1
         instance->Destroyed = true;
     }
 
-    // The owner's value.
     internal static int GetOwnerValue(object owner) {
         int value = Convert.ToInt32(owner);
         return value;
